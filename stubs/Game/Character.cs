@@ -77,6 +77,7 @@ public class Character : MonoBehaviour, IDestructible
         Character attacker = hit.GetAttacker();
         if (hit.m_blockable && IsBlocking())
             BlockAttack(hit, attacker);
+        ApplyPushback(hit);
         ApplyDamage(hit, true, true, HitData.DamageModifier.Normal);
     }
 

@@ -308,6 +308,7 @@ public class CombatOverhaul
         {
             // Each enabled weapon group adds its own handler. Groups that are disabled keep the
             // game's values.
+            ApplyWeaponStatChanges = null;
             if (ConfigSettings.EnableSwordsStatChanges.Value)
             {
                 ApplyWeaponStatChanges += ApplySwordsStatChanges;
