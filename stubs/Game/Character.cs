@@ -155,7 +155,7 @@ public class Player : Humanoid
     public float m_staminaRegenTimeMultiplier = 1f;
     public float m_encumberedStaminaDrain = 10f;
     public float m_equipmentMovementModifier;
-    public float m_timeSinceDeath = 999999f;
+    public float m_timeSinceDeath;
     public bool m_wallRunning;
     public bool m_intro, m_encumbered, m_hardDeath = true;
 

@@ -159,6 +159,7 @@ public class AttackTests : CombatOverhaulTest
         foreach (bool remoteParry in new[] { false, true })
         {
             ConfigSettings.EnableRemoteParry.Value = remoteParry;
+            ConfigSettings.RangedSneakAttackMultiplier.Value = 2f;
             COSneak.co_backstabBonus = 7f;
             Humanoid archer = Monster();
             Humanoid target = Blocker<Humanoid>(Shield(), blockTimer: 0f);
@@ -176,7 +177,7 @@ public class AttackTests : CombatOverhaulTest
             Assert.Equal(2f, Level(target, Skills.SkillType.Blocking));
             Assert.Equal(remoteParry, archer.IsStaggering());
             Assert.Equal(default, archer.m_pushback);
-            Assert.Equal(1.5f, arrow.m_backstabBonus);
+            Assert.Equal(3f, arrow.m_backstabBonus);
             Assert.Equal(3f, COSneak.co_backstabBonus);
             Assert.False(COUtils.co_isProjectile);
         }
