@@ -195,11 +195,12 @@ public class AttackTests : CombatOverhaulTest
     }
 
     [Fact]
-    public void NoSneakXpOnAlertedTargetsFromMonstersOrWithTheMultiplierAtZero()
+    public void NoSneakXpOnAlertedOrPlayerTargetsFromMonstersOrWithTheMultiplierAtZero()
     {
         Player player = Spawn<Player>();
         Humanoid monster = Monster();
         Monster(alerted: true).Damage(Hit(player, 10f, default));
+        Spawn<Player>().Damage(Hit(player, 10f, default));
         Monster(alerted: false).Damage(Hit(monster, 10f, default));
         ConfigSettings.SneakAttackXPMultiplier.Value = 0f;
         Monster(alerted: false).Damage(Hit(player, 10f, default));

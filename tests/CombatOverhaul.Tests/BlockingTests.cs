@@ -36,6 +36,7 @@ public class BlockingTests : CombatOverhaulTest
         tower.Damage(Hit(Monster(), 30f, side));
 
         Assert.Equal((70f, 100f), (light.m_health, light.m_stamina));
+        Assert.False(light.BlockAttack(Hit(Monster(), 30f, side), null));
         Assert.Equal((100f, 84f), (tower.m_health, tower.m_stamina));
         Assert.False(tower.IsStaggering());
         Assert.Equal(1f, Level(tower, Skills.SkillType.Blocking));

@@ -433,11 +433,11 @@ public class CombatOverhaul
                 isBlockingWithTowerShield = true;
             }
             // Dot compares the hit direction with the facing direction. For example, with an arc
-            // value of 0.707, any hit whose dot product is greater than -0.707 leaves the method
-            // here with __result true, and none of the blocking steps below run.
+            // value of 0.707, any hit whose dot product is greater than -0.707 comes from outside
+            // the arc and leaves the method here unblocked, and none of the blocking steps below run.
             if (Vector3.Dot(hit.m_dir, __instance.transform.forward) > -forward)
             {
-                __result = true;
+                __result = false;
                 return false;
             }
 
@@ -623,9 +623,9 @@ public class CombatOverhaul
         public static void OnDamagedSneakPostfix(Humanoid __instance, HitData hit)
         {
             // XP is given only when the multiplier is positive, the attacker is a player, and the
-            // target's AI is not alerted.
+            // target has an AI that is not alerted (players have none).
             if (ConfigSettings.SneakAttackXPMultiplier.Value > 0f &&
-                hit.HaveAttacker() && hit.GetAttacker().IsPlayer() && !__instance.m_baseAI.IsAlerted())
+                hit.HaveAttacker() && hit.GetAttacker().IsPlayer() && __instance.m_baseAI != null && !__instance.m_baseAI.IsAlerted())
             {
                 // The base is the bonus last stored by the attack or projectile prefix, so it
                 // reflects whichever of them ran most recently.

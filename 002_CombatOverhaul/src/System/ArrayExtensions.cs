@@ -69,7 +69,7 @@ namespace CombatOverhaul.System
         public override int GetHashCode(object obj)
         {
             if (obj == null) return 0;
-            return obj.GetHashCode();
+            return global::System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(obj);
         }
     }
 }
