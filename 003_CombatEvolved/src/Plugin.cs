@@ -71,8 +71,9 @@ namespace CombatEvolved
         void Awake()
         {
             // The log source is created with a null name, so entries written through it carry no
-            // source label.
+            // source label. It is added to the logger's sources so that its entries are heard.
             Log = new ManualLogSource(null);
+            BepInEx.Logging.Logger.Sources.Add(Log);
     
             // The mod must be registered with ModConfigEnforcer before any of its variables, since
             // each variable registration names this mod and is bound to its config file.

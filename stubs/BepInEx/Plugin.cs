@@ -1,6 +1,8 @@
 // Stand-in for BepInEx, the plugin loader: the plugin attributes, the plugin base class with its
-// config file, and the log source. Loading plugins is the host's part (see example/).
+// config file, and the log source with the sources it is registered in. Loading plugins is the
+// host's part (see example/).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using BepInEx.Configuration;
@@ -59,5 +61,11 @@ namespace BepInEx.Logging
         public ManualLogSource(string sourceName)
         {
         }
+    }
+
+    /// <summary>The sources whose entries reach BepInEx's log listeners; no listener is here.</summary>
+    public static class Logger
+    {
+        public static ICollection<ManualLogSource> Sources { get; } = new List<ManualLogSource>();
     }
 }
