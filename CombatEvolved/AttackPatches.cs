@@ -203,8 +203,7 @@ namespace CombatEvolved
             }
             else if (__instance.m_attackRandomAnimations >= 2)     // execute a random attack animation if there are multiple animations for it
             {
-                Int32 num = UnityEngine.Random.Range(0, __instance.m_attackRandomAnimations);
-                __instance.m_zanim.SetTrigger(__instance.m_attackAnimation + num);
+                __instance.m_zanim.SetTrigger(__instance.m_attackAnimation + UnityEngine.Random.Range(0, __instance.m_attackRandomAnimations));
             }
             else
                 __instance.m_zanim.SetTrigger(__instance.m_attackAnimation);      // normal (non-chained) attack

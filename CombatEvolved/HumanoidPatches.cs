@@ -18,15 +18,15 @@ namespace CombatEvolved
             if (currentWeapon != null && currentWeapon.m_shared.m_holdDurationMin > 0f &&
                 __instance.m_attackDrawTime > 0f)     // returns the current charge value from 0 to 1 (example: max charge will return 1)
             {
-                float value = Mathf.Clamp01(__instance.GetSkillFactor(currentWeapon.m_shared.m_skillType));    // weapon skill factor
+                float skillFactor = Mathf.Clamp01(__instance.GetSkillFactor(currentWeapon.m_shared.m_skillType));    // weapon skill factor
                 // Draw time shrinks with the square of skill: a hold time of 2s at skill factor
                 // 0.5 gives 2 × 0.5 × 0.5 = 0.5s; at full skill it is 0, which gives an instant
                 // full draw.
-                float num = currentWeapon.m_shared.m_holdDurationMin * (1f - value) * (1f - value);    // min time to reach max charge depending on weapon skill
-                if (num <= 0f)
+                float drawDuration = currentWeapon.m_shared.m_holdDurationMin * (1f - skillFactor) * (1f - skillFactor);    // min time to reach max charge depending on weapon skill
+                if (drawDuration <= 0f)
                     __result = 1f;      // bow attack draw percentage is the same as the vanilla game
                 else
-                    __result = Mathf.Clamp01(__instance.m_attackDrawTime / num);     // calculate how fast the bow charges up
+                    __result = Mathf.Clamp01(__instance.m_attackDrawTime / drawDuration);     // calculate how fast the bow charges up
             }
             else
                 __result = 0f;
@@ -48,7 +48,7 @@ namespace CombatEvolved
             }
 
             Single customShieldBlockAngle = 0f;
-            Single customShieldKnockbackAngle = 0f;
+            Single customShieldKnockbackModifier = 0f;
             Boolean isShield = currentBlocker.m_shared.m_itemType == ItemDrop.ItemData.ItemType.Shield;
             // Shield size is read from the movement penalty: down to -0.05 is small, down to -0.1
             // medium, anything lower large.
@@ -59,17 +59,17 @@ namespace CombatEvolved
             else if (isShield && currentBlocker.m_shared.m_movementModifier >= -0.05f)     // buckler
             {
                 customShieldBlockAngle = Plugin.ShieldBlockAngleSmall.Value;
-                customShieldKnockbackAngle = Plugin.ShieldParryKnockbackSmall.Value;
+                customShieldKnockbackModifier = Plugin.ShieldParryKnockbackSmall.Value;
             }
             else if (isShield && currentBlocker.m_shared.m_movementModifier >= -0.1f)      // round shield
             {
                 customShieldBlockAngle = Plugin.ShieldBlockAngleMedium.Value;
-                customShieldKnockbackAngle = Plugin.ShieldParryKnockbackMedium.Value;
+                customShieldKnockbackModifier = Plugin.ShieldParryKnockbackMedium.Value;
             }
             else     // tower shield
             {
                 customShieldBlockAngle = Plugin.ShieldBlockAngleLarge.Value;
-                customShieldKnockbackAngle = Plugin.ShieldParryKnockbackLarge.Value;
+                customShieldKnockbackModifier = Plugin.ShieldParryKnockbackLarge.Value;
             }
 
             // The hit must come from within the block angle: a dot product of -1 is straight at
@@ -124,8 +124,7 @@ namespace CombatEvolved
 
             if (currentBlocker.m_shared.m_useDurability)
             {
-                float num2 = currentBlocker.m_shared.m_useDurabilityDrain * blockPowerPercentage;
-                currentBlocker.m_durability -= num2;
+                currentBlocker.m_durability -= currentBlocker.m_shared.m_useDurabilityDrain * blockPowerPercentage;
             }
 
             __instance.RaiseSkill(Skills.SkillType.Blocking, parry ? 2f : 1f);     // gain 2x block experience when parrying successfully
@@ -148,7 +147,7 @@ namespace CombatEvolved
                 Single pushForceFactor = Mathf.Clamp01(blockPowerPercentage * 0.5f);     // reduce knockback caused by the hit
                 if (isShield)     // custom behaviour for shields (harder for large shields to get staggered)
                 {
-                    pushForceFactor *= Mathf.Clamp01(1f - customShieldKnockbackAngle);
+                    pushForceFactor *= Mathf.Clamp01(1f - customShieldKnockbackModifier);
                 }
                 hit.m_pushForce *= pushForceFactor;
 

@@ -67,9 +67,9 @@ namespace CombatEvolved
                 __instance.m_hitWaterEffects.Create(hitPoint, Quaternion.identity);
             else
                 __instance.m_hitEffects.Create(hitPoint, Quaternion.identity);
-            if (__instance.m_owner != null & hitSuccess && __instance.m_owner.IsPlayer())
+            if (__instance.m_owner != null && hitSuccess && __instance.m_owner.IsPlayer())
             {
-                (__instance.m_owner as Player).RaiseSkill(__instance.m_skill, validTarget ? 1f : 0.5f);     // increase projectile skill
+                __instance.m_owner.RaiseSkill(__instance.m_skill, validTarget ? 1f : 0.5f);     // increase projectile skill
             }
 
             if (__instance.m_hitNoise > 0f)

@@ -14,9 +14,9 @@ namespace CombatEvolved
             float skillFactor = __instance.GetSkillFactor(skillType);
             // The roll is centred on 0.4 + 0.6 × skill, with a spread of ±0.15 above and up to
             // 0.15 below that shrinks with skill; at skill 0 it falls between 0.25 and 0.55.
-            float num = 0.4f + 0.6f * skillFactor;
-            float num2 = Mathf.Clamp01(num - 0.15f * (1f - skillFactor));
-            __result = UnityEngine.Random.Range(num2, num + 0.15f);
+            float rollCenter = 0.4f + 0.6f * skillFactor;
+            float rollMin = Mathf.Clamp01(rollCenter - 0.15f * (1f - skillFactor));
+            __result = UnityEngine.Random.Range(rollMin, rollCenter + 0.15f);
 
             return false;
         }
