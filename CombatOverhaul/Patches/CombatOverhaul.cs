@@ -601,16 +601,16 @@ public class CombatOverhaul
                 }
                 // Example: hold 2.5, base 0.5, skill factor 0.5, multiplier 1 gives 2 / 1.5 ≈ 1.33
                 // s. After 1 s of drawing that is 0.75 drawn.
-                var num = holdDurationMin / (1f + skillFactor * ConfigSettings.DrawSpeedSkillFactorMultiplier.Value);
+                var drawDuration = holdDurationMin / (1f + skillFactor * ConfigSettings.DrawSpeedSkillFactorMultiplier.Value);
 
                 // Written as !(num > 0) so that zero, negative and NaN hold times all count as
                 // fully drawn.
-                if (!(num > 0)) // If there is no hold duration after decreasing it with skill factor/multiplier, bow is drawn fully.
+                if (!(drawDuration > 0)) // If there is no hold duration after decreasing it with skill factor/multiplier, bow is drawn fully.
                 {
                     __result = 1;
                     return false;
                 }
-                __result = Mathf.Clamp01(__instance.m_attackDrawTime / num);
+                __result = Mathf.Clamp01(__instance.m_attackDrawTime / drawDuration);
                 return false;
             }
 
@@ -629,14 +629,14 @@ public class CombatOverhaul
             {
                 // The base is the bonus last stored by the attack or projectile prefix, so it
                 // reflects whichever of them ran most recently.
-                var colisionMultiplier = COSneak.co_backstabBonus * ConfigSettings.SneakAttackXPMultiplier.Value;
+                var xpMultiplier = COSneak.co_backstabBonus * ConfigSettings.SneakAttackXPMultiplier.Value;
                 
                 // Non-projectile xp multiplier is hard-coded to be 3x.
                 if (!COUtils.co_isProjectile)
                 {
-                    colisionMultiplier *= 3;
+                    xpMultiplier *= 3;
                 }
-                hit.GetAttacker().RaiseSkill(Skills.SkillType.Sneak, colisionMultiplier);
+                hit.GetAttacker().RaiseSkill(Skills.SkillType.Sneak, xpMultiplier);
             }
         }
     }
@@ -653,7 +653,7 @@ public class CombatOverhaul
         /// </summary>
         [HarmonyPrefix]
         [HarmonyPatch(nameof(Player.RPC_UseStamina))]
-        public static bool RPC_UseStamina(Player __instance, long sender, float v)
+        public static bool RPC_UseStaminaPrefix(Player __instance, long sender, float v)
         {
             // With negative stamina disabled, the game's own RPC runs unchanged.
             if (!ConfigSettings.EnableNegativeStamina.Value)
@@ -745,7 +745,7 @@ public class CombatOverhaul
 
             if (__instance.IsBlocking())
             {
-                staminaRegenMultiplier *= ConfigSettings.BlockingStaminaRegenMutliplier.Value;
+                staminaRegenMultiplier *= ConfigSettings.BlockingStaminaRegenMultiplier.Value;
             }
 
             // Regen stops while swimming off the ground, attacking, dodging, wall running or

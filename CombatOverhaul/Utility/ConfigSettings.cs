@@ -41,7 +41,7 @@ namespace CombatOverhaul.Utility
         public static ConfigEntry<float> SpearsAttackRotationModifier { get; private set; }
 
         public static ConfigEntry<float> ParryTimeWindow { get; private set; }
-        public static ConfigEntry<float> BlockingStaminaRegenMutliplier { get; private set; }
+        public static ConfigEntry<float> BlockingStaminaRegenMultiplier { get; private set; }
         public static ConfigEntry<bool> EnableRemoteParry { get; private set; }
         public static ConfigEntry<float> ShieldProtectionArc { get; private set; }
         public static ConfigEntry<float> TowerShieldProtectionArc { get; private set; }
@@ -309,7 +309,7 @@ namespace CombatOverhaul.Utility
 
             // This is the only multiplier here whose accepted range goes below zero (-1..1). The
             // default 0.2 is a quarter of the vanilla 0.8.
-            BlockingStaminaRegenMutliplier = config.Bind(
+            BlockingStaminaRegenMultiplier = config.Bind(
                 section: "Shields",
                 key: "BlockingStaminaRegenMultiplier",
                 defaultValue: 0.2f,
