@@ -50,7 +50,7 @@ namespace StorageSort
 
                     // Sorts by name first and larger stacks first within a name, so two stacks of
                     // one item sit side by side with the bigger one first.
-                    var SortedItems = items.OrderBy(name => name.m_shared.m_name).ThenByDescending(stack => stack.m_stack).ToList();
+                    var SortedItems = items.OrderBy(item => item.m_shared.m_name).ThenByDescending(item => item.m_stack).ToList();
 
                     var Width = inventory.GetWidth();
                     var Height = inventory.GetHeight();
